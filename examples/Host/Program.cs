@@ -47,7 +47,6 @@ namespace Host
             Size = new System.Drawing.Size(900, 600);
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 250;
             m_Tree.Dock = DockStyle.Fill;
             m_Tree.HideSelection = false;
             m_Tree.AfterSelect += delegate { NodeSelected(); };
@@ -65,6 +64,7 @@ namespace Host
             menu.Items.Add(commands);
             Controls.Add(split);
             Controls.Add(menu);
+            split.SplitterDistance = 260;
             MainMenuStrip = menu;
             LoadTree();
         }
