@@ -193,6 +193,7 @@ namespace Tests
             Connect();
             EA.Element ele = Model.GetElementByID(10);
             AddTag(ele, "Owner", "alice");
+            AddTag(ele, WorkItemControl.TagName, "99");
             AddTag(ele, WorkItemControl.TagName, "2");
             AddTag(ele, WorkItemControl.TagName, "3");
             Control.ContrlDisplayWorkItems(10, ElementNode);
@@ -206,10 +207,12 @@ namespace Tests
                 Get<Button>(f, "btOk").PerformClick();
             }).Press(DialogResult.OK);
             Tool("toolStripBtnUnlink").PerformClick();
-            Assert.Equal(new[] { "Owner", WorkItemControl.TagName }, ele.TaggedValues.Cast<EA.TaggedValue>().Select(t => t.Name));
-            Assert.Equal(new[] { "2" }, Tags(10));
+            // The link to an item the server doesn't have shows no row, and stays.
+            Assert.Equal(new[] { "Owner", WorkItemControl.TagName, WorkItemControl.TagName }, ele.TaggedValues.Cast<EA.TaggedValue>().Select(t => t.Name));
+            Assert.Equal(new[] { "99", "2" }, Tags(10));
 
             // A single link goes without asking.
+            ele.TaggedValues.Delete(1);
             Tool("toolStripBtnUnlink").PerformClick();
             Assert.Empty(Tags(10));
             Assert.Equal(2, Dialogs.Captions.Count);
@@ -232,8 +235,7 @@ namespace Tests
             Assert.False(Pane.IsEditMode);
 
             Pane.SetId(2, PackageNode);
-            Pane.DisplayItems(Tags(Model.GetElementByID(10), WorkItemControl.TagName).Count == 1
-                ? Model.GetElementByID(10).TaggedValues.Cast<EA.TaggedValue>().ToList() : null);
+            Pane.DisplayItems(Model.GetElementByID(10).TaggedValues.Cast<EA.TaggedValue>().ToList());
             Assert.Equal(1, ItemForm.Item.Id);
             Pane.EnableDisableToolbarBtns(false);
             Assert.False(Tool("toolStripBtnNew").Enabled);

@@ -117,7 +117,8 @@ namespace Vsip.EclipseIntegrate
         private System.Windows.Forms.Button btnSelectAll;
 
         /// <summary>
-        /// Holds the list passed to SetItemList; GetItemList reads from it by row index.
+        /// Holds the tagged values SetItemList shows, one per row; GetItemList reads from it by row
+        /// index.
         /// </summary>
         List<EA.TaggedValue> m_listTagValues;
         internal System.Resources.ResourceManager m_rm;
@@ -170,13 +171,14 @@ namespace Vsip.EclipseIntegrate
         /// </summary>
         public void SetItemList(List<EA.TaggedValue> listItems)
         {
-            m_listTagValues = listItems;
+            m_listTagValues = new List<EA.TaggedValue>();
             foreach(EA.TaggedValue tv in listItems)
             {
                 Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItem item = TeamLink.theTeamLink.GetWorkItem(Convert.ToInt32(tv.Value));
                 if (item != null)
                 {
                     lbWorkItems.Items.Add(item.Title);
+                    m_listTagValues.Add(tv);
                 }
             }
         }
