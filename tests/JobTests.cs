@@ -270,6 +270,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Import_FollowsTheSavedMapping_SkippingExcludedTypes()
+        {
+            Connect();
+            Model.CustomCommand("CTeamServer", "SetTFSFieldMappings", "<XML>"
+                + "<MappingConfig wi_type=\"Requirement\" ea_type=\"UseCase\" stereotype=\"functional\">"
+                + "<Mapping field=\"Title\" ea=\"Name\" /><Mapping field=\"Description\" ea=\"[Tagged Value]\" /></MappingConfig>"
+                + "<MappingConfig wi_type=\"Bug\" exclude=\"1\" /></XML>");
+            Dialogs.Then<TFSQuerySelect>(f =>
+            {
+                Get<Button>(f, "btnSelectAll").PerformClick();
+                Get<Button>(f, "btnOK").PerformClick();
+            });
+            Control.ImportRequirements(4);
+            List<EA.Element> elements = Model.GetPackageByID(4).Elements.Cast<EA.Element>().ToList();
+            Assert.Equal(new[] { "User can log in", "Export report as PDF", "Password reset by e-mail" }, elements.Select(e => e.Name));
+            Assert.All(elements, e => Assert.Equal("UseCase", e.Type));
+            Assert.All(elements, e => Assert.Equal("functional", e.Stereotype));
+            Assert.Equal(new[] { TeamLink.theTeamLink.GetWorkItem(1)["System.Description"] }, Tags(elements[0], "Description"));
+            Assert.Equal("", elements[0].Status);
+            Assert.Empty(Tags(Model.GetPackageByID(4).Element, WorkItemControl.TagQuery));
+        }
+
+        [Fact]
         public void ManageLinkedQueries_KeepsExactlyTheTickedQueries()
         {
             Connect();
