@@ -97,16 +97,12 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         }
     }
 
-    public sealed class FieldCollection : IEnumerable<Field>
+    public sealed class FieldCollection : ItemCollection<Field>
     {
-        readonly List<Field> items;
-        internal FieldCollection(List<Field> items) { this.items = items; }
-        public int Count => items.Count;
+        internal FieldCollection(List<Field> items) : base(items) { }
         public bool Contains(string name) => Find(name) != null;
         public Field this[int index] => items[index];
         public Field this[string name] => Find(name) ?? throw new KeyNotFoundException("The work item has no field '" + name + "'.");
-        public IEnumerator<Field> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         Field Find(string name) => items.Find(f => string.Equals(f.ReferenceName, name, StringComparison.OrdinalIgnoreCase))
             ?? items.Find(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));

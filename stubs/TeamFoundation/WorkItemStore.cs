@@ -57,14 +57,20 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         }
     }
 
-    public sealed class ProjectCollection : IEnumerable<Project>
+    // The read-only list behind each collection of the client.
+    public abstract class ItemCollection<T> : IEnumerable<T>
     {
-        readonly List<Project> items;
-        internal ProjectCollection(List<Project> items) { this.items = items; }
+        internal readonly List<T> items;
+        internal ItemCollection(List<T> items) { this.items = items; }
         public int Count => items.Count;
-        public Project this[string name] => items.Find(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
-        public IEnumerator<Project> GetEnumerator() => items.GetEnumerator();
+        public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public sealed class ProjectCollection : ItemCollection<Project>
+    {
+        internal ProjectCollection(List<Project> items) : base(items) { }
+        public Project this[string name] => items.Find(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 
     public sealed class Project
@@ -83,14 +89,10 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         public WorkItemStore Store { get; }
     }
 
-    public sealed class WorkItemTypeCollection : IEnumerable<WorkItemType>
+    public sealed class WorkItemTypeCollection : ItemCollection<WorkItemType>
     {
-        readonly List<WorkItemType> items;
-        internal WorkItemTypeCollection(List<WorkItemType> items) { this.items = items; }
-        public int Count => items.Count;
+        internal WorkItemTypeCollection(List<WorkItemType> items) : base(items) { }
         public WorkItemType this[string name] => items.Find(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
-        public IEnumerator<WorkItemType> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public sealed class WorkItemType
@@ -121,13 +123,9 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         public Project Project { get; }
     }
 
-    public sealed class FieldDefinitionCollection : IEnumerable<FieldDefinition>
+    public sealed class FieldDefinitionCollection : ItemCollection<FieldDefinition>
     {
-        readonly List<FieldDefinition> items;
-        internal FieldDefinitionCollection(List<FieldDefinition> items) { this.items = items; }
-        public int Count => items.Count;
-        public IEnumerator<FieldDefinition> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        internal FieldDefinitionCollection(List<FieldDefinition> items) : base(items) { }
     }
 
     public sealed class FieldDefinition
@@ -147,12 +145,9 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         internal string DefaultValue { get; }
     }
 
-    public sealed class StoredQueryCollection : IEnumerable<StoredQuery>
+    public sealed class StoredQueryCollection : ItemCollection<StoredQuery>
     {
-        readonly List<StoredQuery> items;
-        internal StoredQueryCollection(List<StoredQuery> items) { this.items = items; }
-        public IEnumerator<StoredQuery> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        internal StoredQueryCollection(List<StoredQuery> items) : base(items) { }
     }
 
     public sealed class StoredQuery
@@ -169,19 +164,14 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         public string QueryText { get; }
     }
 
-    public sealed class WorkItemCollection : IEnumerable<WorkItem>
+    public sealed class WorkItemCollection : ItemCollection<WorkItem>
     {
-        readonly List<WorkItem> items;
-        internal WorkItemCollection(List<WorkItem> items, FieldDefinitionCollection displayFields)
+        internal WorkItemCollection(List<WorkItem> items, FieldDefinitionCollection displayFields) : base(items)
         {
-            this.items = items;
             DisplayFields = displayFields;
         }
 
-        public int Count => items.Count;
         public WorkItem this[int index] => items[index];
         public FieldDefinitionCollection DisplayFields { get; }
-        public IEnumerator<WorkItem> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
