@@ -80,6 +80,7 @@ namespace Vsip.EclipseIntegrate
             // 
             // btnOK
             // 
+            this.btnOK.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOK.Location = new System.Drawing.Point(284, 104);
             this.btnOK.Name = "btnOK";
@@ -89,6 +90,7 @@ namespace Vsip.EclipseIntegrate
             // 
             // btnCancel
             // 
+            this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnCancel.Location = new System.Drawing.Point(365, 104);
             this.btnCancel.Name = "btnCancel";
@@ -136,6 +138,7 @@ namespace Vsip.EclipseIntegrate
             lblProject.Visible = bSelectProject;
             cbProjects.Visible = bSelectProject;
             chkDefault.Visible = bSelectProject;
+            this.ClientSize = new System.Drawing.Size(452, bSelectProject ? 139 : 81);
             if (bSelectProject)
             {
                 ListProjects();
