@@ -196,7 +196,6 @@ namespace Vsip.EclipseIntegrate
             catch (Exception e)
             {
                 Exceptions.Warning(e);
-                Disconnect();
                 WriteSetting(ServerValue, string.Empty);
                 MessageBox.Show(Resources.TFS_CONNECTION_NOT_AVAILABLE + Environment.NewLine + Resources.TFS_CONNECTION_CLEAR_CONFIG,
                     Resources.TFS_CONNECTION_ERROR_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
