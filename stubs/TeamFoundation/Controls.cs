@@ -49,7 +49,8 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Controls
         }
     }
 
-    // Shows the item's fields as label + text box rows; typing writes the text into the field.
+    // Shows the item's fields as label + text box rows; typing writes the text into the field, and a
+    // value that changes on the item (the id given on save too) is shown in its box.
     public class WorkItemFormControl : UserControl
     {
         static readonly string[] FixedFields = { "System.Id", "System.WorkItemType", "System.TeamProject" };
@@ -69,7 +70,9 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Controls
             get { return item; }
             set
             {
+                if (item != null) item.FieldChanged -= OnFieldChanged;
                 item = value;
+                if (item != null) item.FieldChanged += OnFieldChanged;
                 SuspendLayout();
                 while (Controls.Count > 0) Controls[0].Dispose();
                 AutoScrollPosition = Point.Empty;
@@ -86,14 +89,25 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Controls
                             Width = Math.Max(100, ClientSize.Width - 136),
                             Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right,
                             ReadOnly = ReadOnly || Array.IndexOf(FixedFields, f.ReferenceName) >= 0,
+                            Tag = f,
                         };
                         Mark(box, f);
-                        box.TextChanged += (s, e) => { f.Value = box.Text; Mark(box, f); };
+                        box.TextChanged += (s, e) =>
+                        {
+                            if (box.Text != Convert.ToString(f.Value)) f.Value = box.Text;
+                            Mark(box, f);
+                        };
                         Controls.Add(box);
                         y += 26;
                     }
                 ResumeLayout();
             }
+        }
+
+        void OnFieldChanged(object sender, WorkItemEventArgs e)
+        {
+            foreach (Control box in Controls)
+                if (box.Tag == e.Field && box.Text != Convert.ToString(e.Field.Value)) box.Text = Convert.ToString(e.Field.Value);
         }
 
         void Mark(TextBox box, Field f)

@@ -76,6 +76,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             Field invalid = Fields.FirstOrDefault(f => !f.IsValid);
             if (invalid != null) throw new ValidationException("The field '" + invalid.Name + "' is required and has no value.");
             var data = Type.Project.Store.Data;
+            bool isNew = Id == 0;
             lock (data)
             {
                 if (Id == 0)
@@ -87,6 +88,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
                 if (!data.Items.TryGetValue(Id, out row)) data.Items[Id] = row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (Field f in Fields) row[f.ReferenceName] = f.Value;
             }
+            if (isNew) OnFieldChanged(Fields["System.Id"]);   // the id the save gave
             dirty = false;
         }
 

@@ -103,6 +103,10 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             new FieldDefinition("Work Item Type", "System.WorkItemType", false, null),
             new FieldDefinition("Team Project", "System.TeamProject", false, null),
             new FieldDefinition("Created By", "System.CreatedBy", false, null),
+            new FieldDefinition("Title", "System.Title", false, null),
+            new FieldDefinition("State", "System.State", false, null),
+            new FieldDefinition("Assigned To", "System.AssignedTo", false, null),
+            new FieldDefinition("Description", "System.Description", false, null),
         };
 
         internal WorkItemType(Project project, XElement xml)
@@ -113,7 +117,9 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             foreach (XElement f in xml.Elements("Field"))
             {
                 var def = new FieldDefinition((string)f.Attribute("name"), (string)f.Attribute("refname"), (bool?)f.Attribute("required") == true, (string)f.Attribute("default"));
-                if (!defs.Any(d => string.Equals(d.ReferenceName, def.ReferenceName, StringComparison.OrdinalIgnoreCase))) defs.Add(def);
+                int core = defs.FindIndex(d => string.Equals(d.ReferenceName, def.ReferenceName, StringComparison.OrdinalIgnoreCase));
+                if (core < 0) defs.Add(def);
+                else defs[core] = def;   // a declared core field sets its own name, required and default
             }
             FieldDefinitions = new FieldDefinitionCollection(defs);
         }
