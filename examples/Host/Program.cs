@@ -49,6 +49,7 @@ namespace Host
             split.Dock = DockStyle.Fill;
             m_Tree.Dock = DockStyle.Fill;
             m_Tree.HideSelection = false;
+            m_Tree.BeforeSelect += delegate(object sender, TreeViewCancelEventArgs e) { e.Cancel = !m_Pane.PromptForSave(); };
             m_Tree.AfterSelect += delegate { NodeSelected(); };
             split.Panel1.Controls.Add(m_Tree);
             Control paneWindow = (Control)pane.Window;
