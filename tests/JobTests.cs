@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -376,6 +377,37 @@ namespace Tests
             Control.SynchronizeElementWI(20);
             Assert.Equal(TeamLink.theTeamLink.GetWorkItem(4).Title, ele.Alias);
             Assert.Equal("Session", ele.Name);
+        }
+
+        [Fact]
+        public void MapFields_TypeSwitchesAndDefaults_KeepEachTypesOwnConfig()
+        {
+            Connect();
+            Model.CustomCommand("CTeamServer", "SetTFSFieldMappings", "<XML>"
+                + "<MappingConfig wi_type=\"Bug\" ea_type=\"Class\" stereotype=\"entity\" exclude=\"1\" />"
+                + "<MappingConfig wi_type=\"Requirement\" ea_type=\"UseCase\"><Mapping field=\"Title\" ea=\"Name\" /></MappingConfig></XML>");
+            Dialogs.Then<MapWorkItemsFields>(f =>
+            {
+                Action<string> pick = type =>
+                {
+                    Get<ComboBox>(f, "cbWorkItemTypes").SelectedItem = type;
+                    f.GetType().GetMethod("cbWorkItemTypes_SelectionChangeCommitted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(f, new object[] { null, null });
+                };
+                // From the excluded Bug to Task, which has no config, and back.
+                pick("Task");
+                pick("Bug");
+                pick("Requirement");
+                // The stored mapping has no default section.
+                Get<Button>(f, "btnDefaults").PerformClick();
+                Get<Button>(f, "btnOK").PerformClick();
+            });
+            Control.MapWorkItemsFields();
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(Model.CustomCommand("CTeamServer", "GetTFSFieldMappings", ""));
+            Assert.Equal("1", doc.SelectSingleNode("/XML/MappingConfig[@wi_type='Bug']/@exclude").Value);
+            Assert.Equal("", doc.SelectSingleNode("/XML/MappingConfig[@wi_type='Task']/@stereotype").Value);
+            Assert.Equal("Status", doc.SelectSingleNode("/XML/MappingConfig[@wi_type='Requirement']/Mapping[@field='State']/@ea").Value);
+            Assert.NotNull(doc.SelectSingleNode("/XML/MappingConfig[@wi_type='ea_default_wi']"));
         }
     }
 }

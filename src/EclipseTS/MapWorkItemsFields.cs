@@ -165,6 +165,7 @@ namespace EclipseTS
 				lvMappedFields_SelectedIndexChanged(null,null); 
 				ConstructXmlDocument();
 			}
+			probDlg.Dispose();
 		}
 
 		private void btnMap_Click(object sender, System.EventArgs e)
@@ -229,11 +230,11 @@ namespace EclipseTS
 				}
 				else
 				{
-					// If this changes Checked, the handler creates this type's config before the
-					// combos below are cleared.
-					chkExlucdeWI.Checked = false;
+					// The combos are cleared first: if this changes Checked, the handler creates
+					// this type's config from them.
 					cbEaElement.Text = string.Empty;
 					cbEleStereotype.Text = string.Empty;
+					chkExlucdeWI.Checked = false;
 				}
 			}
 			catch
@@ -350,8 +351,12 @@ namespace EclipseTS
 		private void btnOK_Click(object sender, System.EventArgs e)
 		{
 			ConstructXmlDocument();
-			// btnOK carries DialogResult.OK, so the form closes after the whole document is saved.
-			TeamLink.theTeamLink.m_Repository.CustomCommand("CTeamServer", "SetTFSFieldMappings", m_xmlDoc.DocumentElement.OuterXml );
+			// btnOK carries DialogResult.OK, so the form closes after the whole document is saved;
+			// a document still empty (no work item types, nothing stored) has nothing to save.
+			if( m_xmlDoc.DocumentElement!=null )
+			{
+				TeamLink.theTeamLink.m_Repository.CustomCommand("CTeamServer", "SetTFSFieldMappings", m_xmlDoc.DocumentElement.OuterXml );
+			}
 		}
 
 		private void cbEleStereotype_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -364,8 +369,8 @@ namespace EclipseTS
 			try
 			{
 				XmlNode nodeDefault = m_xmlDoc.SelectSingleNode("/XML/MappingConfig[@wi_type=\"ea_default_wi\"]");
-				// LoadXml replaces the whole document, so other MappingConfig entries are
-				// discarded on this path.
+				// An empty document is replaced by the default section; a loaded one gets it
+				// added, and keeps its other MappingConfig entries.
 				if( nodeDefault == null )
 				{
 					string sDefault = "<XML>";
@@ -373,7 +378,16 @@ namespace EclipseTS
 					sDefault = sDefault + GetDefaultInnterXML();
 					sDefault = sDefault + "</MappingConfig>";
 					sDefault = sDefault + "</XML>";
-					m_xmlDoc.LoadXml(sDefault);
+					if( m_xmlDoc.DocumentElement==null )
+					{
+						m_xmlDoc.LoadXml(sDefault);
+					}
+					else
+					{
+						XmlDocument docDefault = new XmlDocument();
+						docDefault.LoadXml(sDefault);
+						m_xmlDoc.DocumentElement.AppendChild(m_xmlDoc.ImportNode(docDefault.DocumentElement.FirstChild, true));
+					}
 					nodeDefault = m_xmlDoc.SelectSingleNode("/XML/MappingConfig[@wi_type=\"ea_default_wi\"]");
 				}
 

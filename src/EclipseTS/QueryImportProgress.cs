@@ -170,13 +170,14 @@ namespace EclipseTS
             {
                 try
                 {
-                    // Malformed XML is ignored and leaves the document empty. No mapping is then
+                    // Malformed XML is reported and leaves the document empty. No mapping is then
                     // found: the import skips every item and UpdateSingleElement reports invalid
                     // data.
                     m_xmlDoc.LoadXml(strReturn);
                 }
                 catch
                 {
+                    MessageBox.Show(EclipseTS.Properties.Resources.INVALID_XML_DATA, EclipseTS.Properties.Resources.INVALID_XML_DATA, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
             else
@@ -222,7 +223,7 @@ namespace EclipseTS
         /// <summary>
         /// Refreshes one element from the work item in its TeamSystemWorkOrder tag. A type entry
         /// with no child nodes falls back to the default, and exclude is not consulted here. Any
-        /// exception, including a non-numeric tag, ends it silently.
+        /// exception, including a non-numeric tag, is reported as a failed update.
         /// </summary>
         public void UpdateSingleElement(EA.Element ele)
         {
@@ -267,6 +268,7 @@ namespace EclipseTS
             }
             catch (Exception)
             {
+                MessageBox.Show(EclipseTS.Properties.Resources.ELE_UPDATED_FAILED, EclipseTS.Properties.Resources.ELE_UPDATED_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
@@ -598,8 +600,9 @@ namespace EclipseTS
                                 }
                             }
                         }
-                        catch
+                        catch (Exception excep)
                         {
+                            this.Invoke((MethodInvoker)delegate { MessageBox.Show(this, excep.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning); });
                         }
                         // Reset after every query, even a failed one. The view is refreshed only
                         // after batch append is off.
