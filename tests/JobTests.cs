@@ -118,6 +118,12 @@ namespace Tests
             Grid.CurrentCell = Grid.Rows[1].Cells[0];
             Assert.Equal(3, ItemForm.Item.Id);
 
+            // Links only to items the server doesn't have give no row and no item.
+            AddTag(Model.GetElementByID(12), WorkItemControl.TagName, "99");
+            Control.ContrlDisplayWorkItems(12, ElementNode);
+            Assert.Equal(0, Grid.WorkItemCollection.Count);
+            Assert.Null(ItemForm.Item);
+
             Control.ContrlDisplayWorkItems(2, PackageNode);
             Assert.Equal(0, Grid.WorkItemCollection.Count);
             Assert.Null(ItemForm.Item);
@@ -240,6 +246,9 @@ namespace Tests
             Assert.Equal(1, ItemForm.Item.Id);
             Pane.EnableDisableToolbarBtns(false);
             Assert.False(Tool("toolStripBtnNew").Enabled);
+
+            // The pane's and the control's resolvers leave a load by simple name to the runtime.
+            Assert.Throws<System.IO.FileNotFoundException>(() => System.Reflection.Assembly.Load("NoSuchLibrary"));
         }
     }
 

@@ -62,9 +62,10 @@ namespace Vsip.EclipseIntegrate
 
         private static System.Reflection.Assembly domain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            string[] parts = args.Name.Split(new char[] { ',' });
-            string assemblyName = parts[0];
-            Version assemblyVer = new Version(parts[1].Substring(" Version=".Length));
+            // A name may come without its version, e.g. a load by simple name.
+            System.Reflection.AssemblyName name = new System.Reflection.AssemblyName(args.Name);
+            string assemblyName = name.Name;
+            Version assemblyVer = name.Version;
             System.Reflection.Assembly _rc = null;
 
             // Only the four team-tracking libraries are redirected; returning null for any other

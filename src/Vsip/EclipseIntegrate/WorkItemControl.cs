@@ -83,10 +83,10 @@ namespace Vsip.EclipseIntegrate
 
       static Assembly domain_AssemblyResolve(object sender, ResolveEventArgs args)
       {
-         string name = args.Name;
-         string[] sections = name.Split(',');
-         string assemblyName = sections[0];
-         Version assemblyVer = new Version(sections[1].Substring(9));
+         // A name may come without its version, e.g. a load by simple name.
+         AssemblyName name = new AssemblyName(args.Name);
+         string assemblyName = name.Name;
+         Version assemblyVer = name.Version;
          Assembly newAssembly = null;
 
          switch (assemblyName)
@@ -436,7 +436,16 @@ namespace Vsip.EclipseIntegrate
             eaWorkItemGrid1.ResultOpener = wiInternals;
             // Loading replaces the collection, so the new items need their change handlers.
             HookToChangeEvents();
-            Open(eaWorkItemGrid1.WorkItemCollection[0]);
+            // Links to items the server doesn't have or show give no row and an empty form.
+            if (eaWorkItemGrid1.WorkItemCollection.Count > 0)
+            {
+               Open(eaWorkItemGrid1.WorkItemCollection[0]);
+            }
+            else
+            {
+               workItemFormControl1.Item = null;
+               workItemFormControl1.Visible = false;
+            }
             this.Show();
          }
          m_bEditMode = false;
@@ -627,7 +636,7 @@ namespace Vsip.EclipseIntegrate
          catch (Exception e)
          {
             Exceptions.Error(e); 
-            SetInfoText(string.Format(e.Message));
+            SetInfoText(e.Message);
          }
          return false;
       }
