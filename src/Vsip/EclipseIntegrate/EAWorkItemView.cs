@@ -123,8 +123,7 @@ namespace Vsip.EclipseIntegrate
                     System.Diagnostics.Trace.WriteLine(_dte2.Version + "-" + assemblyVer.Major);
                     // Convert.ToSingle turns a version such as "9.0" into 9, so a library built
                     // for the running environment keeps the default path.
-                    if ((assemblyVer.Major != Convert.ToSingle (_dte2.Version)) &&
-                        (assemblyVer.Major != Convert.ToSingle (_dte2.Version)))
+                    if (assemblyVer.Major != Convert.ToSingle (_dte2.Version))
                     {
                         // Version 8 libraries are taken from the 8.0 install only if that Team
                         // Explorer is present; otherwise the default path is kept.

@@ -157,7 +157,7 @@ namespace Vsip.EclipseIntegrate
                // to 9), the path from GetDTEPath stays. Otherwise the registry root of the
                // requested major is used, but only if Team Explorer for that version is
                // registered.
-               if ((assemblyVer.Major != Convert.ToSingle(dte.Version)) && (assemblyVer.Major != Convert.ToSingle(dte.Version)))
+               if (assemblyVer.Major != Convert.ToSingle(dte.Version))
                {
                   if ((assemblyVer.Major == 8) && (bInstance2005 != false))
                   {
