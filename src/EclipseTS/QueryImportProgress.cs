@@ -578,8 +578,7 @@ namespace EclipseTS
 
                                                 if (ele != null)
                                                 {
-                                                    EA.TaggedValue tv = null;
-                                                    tv = ele.TaggedValues.AddNew("TeamSystemWorkOrder", "") as EA.TaggedValue;
+                                                    EA.TaggedValue tv = ele.TaggedValues.AddNew("TeamSystemWorkOrder", "") as EA.TaggedValue;
                                                     tv.Value = wi.Id.ToString();
                                                     tv.Update();
                                                 }

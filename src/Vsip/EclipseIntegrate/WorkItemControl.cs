@@ -527,7 +527,7 @@ namespace Vsip.EclipseIntegrate
 
       private void SetInfoText(string strText)
       {
-         workItemInformationBar1.Visible = String.IsNullOrEmpty(strText) ? false : true;
+         workItemInformationBar1.Visible = !String.IsNullOrEmpty(strText);
          workItemInformationBar1.Text = strText;
          // Lets the bar repaint before a possibly long server save blocks the UI thread.
          Application.DoEvents();
@@ -569,8 +569,7 @@ namespace Vsip.EclipseIntegrate
                      // it; if adding the tag then throws, the item stays on the server without a
                      // link and false is returned.
                      workItemFormControl1.Item.Save();
-					 EA.TaggedValue pNewT = null;
-                     pNewT = (EA.TaggedValue)m_eleSel.TaggedValues.AddNew(TagName, "");
+                     EA.TaggedValue pNewT = (EA.TaggedValue)m_eleSel.TaggedValues.AddNew(TagName, "");
                      pNewT.Value = workItemFormControl1.Item.Id.ToString();
                      pNewT.Update();
                      EditMode = false;
@@ -880,8 +879,7 @@ namespace Vsip.EclipseIntegrate
                         }
                         if (bExist == false && TeamLink.theTeamLink.IsValidWorkItem(Convert.ToInt32(sId)))
                         {
-                          EA.TaggedValue pNewT = null;
-                           pNewT = (EA.TaggedValue)ele.TaggedValues.AddNew(TagName, "");
+                           EA.TaggedValue pNewT = (EA.TaggedValue)ele.TaggedValues.AddNew(TagName, "");
                            pNewT.Value = sId;
                            pNewT.Update();
                         }
@@ -938,7 +936,7 @@ namespace Vsip.EclipseIntegrate
                      }
                   }
                }
-               nKey = (short)(nKey + 1);
+               nKey++;
             }
             // Deleting from the highest index down keeps the lower indices valid; with matches at
             // 1 and 3, 3 is removed first, then 1.
