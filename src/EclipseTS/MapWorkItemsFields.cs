@@ -25,7 +25,7 @@ namespace EclipseTS
 		}
 		private void MapWorkItemsFields_Load(object sender, System.EventArgs e)
 		{
-			if(((TeamLink.theTeamLink.m_Project.WorkItemTypes.Count))>0)
+			if(TeamLink.theTeamLink.m_Project.WorkItemTypes.Count>0)
 			{
 				foreach(WorkItemType wit in TeamLink.theTeamLink.m_Project.WorkItemTypes)
 				{
@@ -207,7 +207,7 @@ namespace EclipseTS
 					}
 					else
 					{
-						chkExlucdeWI.Checked = false;;
+						chkExlucdeWI.Checked = false;
 					}
 					// Mappings for fields the type no longer has are skipped, and they are dropped
 					// at the next rebuild, which writes only listed fields.
@@ -245,7 +245,7 @@ namespace EclipseTS
 		/// <summary>
 		/// Default field-to-property pairs for the ea_default_wi section and the Defaults button.
 		/// </summary>
-		internal static string GetDefaultInnterXML()
+		internal static string GetDefaultInnerXML()
         {
 			string sDefault;		
 			sDefault =	"<Mapping ea=\"Name\" field=\"Title\" />";
@@ -255,7 +255,6 @@ namespace EclipseTS
 			sDefault = sDefault +	"<Mapping ea=\"Stereotype\" field=\"Requirement Type\" />";
 			sDefault = sDefault +	"<Mapping ea=\"Difficulty\" field=\"Severity\" />";
 			sDefault = sDefault +	"<Mapping ea=\"Notes\" field=\"Description\" />";
-			sDefault = sDefault +	"";
 			return sDefault; 
 		}
 
@@ -265,7 +264,7 @@ namespace EclipseTS
 			{
 				string sDefault = "<XML>";
 				sDefault = sDefault + "<MappingConfig wi_type=\"ea_default_wi\" ea_type=\"Requirement\">";
-				sDefault = sDefault + GetDefaultInnterXML();
+				sDefault = sDefault + GetDefaultInnerXML();
 				sDefault = sDefault + "</MappingConfig>";
 				sDefault = sDefault + "</XML>";
 				m_xmlDoc.LoadXml(sDefault);
@@ -289,7 +288,7 @@ namespace EclipseTS
 				nodeMapping = m_xmlDoc.CreateElement("MappingConfig");
 				nodeMapping.SetAttribute("wi_type", "ea_default_wi");
 				nodeMapping.SetAttribute("ea_type", "Requirement");
-				nodeMapping.InnerXml = GetDefaultInnterXML();
+				nodeMapping.InnerXml = GetDefaultInnerXML();
 				m_xmlDoc.DocumentElement.AppendChild(nodeMapping);
 			} 
 
@@ -375,7 +374,7 @@ namespace EclipseTS
 				{
 					string sDefault = "<XML>";
 					sDefault = sDefault + "<MappingConfig wi_type=\"ea_default_wi\" ea_type=\"Requirement\">";
-					sDefault = sDefault + GetDefaultInnterXML();
+					sDefault = sDefault + GetDefaultInnerXML();
 					sDefault = sDefault + "</MappingConfig>";
 					sDefault = sDefault + "</XML>";
 					if( m_xmlDoc.DocumentElement==null )

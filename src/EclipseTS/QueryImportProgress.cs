@@ -184,7 +184,7 @@ namespace EclipseTS
             {
                 string strXML = "<XML>";
                 strXML += "<MappingConfig wi_type=\"ea_default_wi\" ea_type=\"Requirement\">";
-                strXML += MapWorkItemsFields.GetDefaultInnterXML();
+                strXML += MapWorkItemsFields.GetDefaultInnerXML();
                 strXML += "</MappingConfig>";
                 strXML += "</XML>";
                 m_xmlDoc.LoadXml(strXML);
