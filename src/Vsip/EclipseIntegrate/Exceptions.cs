@@ -34,7 +34,7 @@ namespace Vsip.EclipseIntegrate
 			// exception.
 			if (!ExpectedValue)
 			{
-				WriteErrorDetailsToLog ("Assert failure: " + Environment.StackTrace.ToString ());
+				WriteErrorDetailsToLog ("Assert failure: " + Environment.StackTrace);
 			}
         }
 

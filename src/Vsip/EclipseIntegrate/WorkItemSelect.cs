@@ -6,7 +6,6 @@ namespace Vsip.EclipseIntegrate
     using System.Drawing;
     using System.Text;
     using System.Windows.Forms;
-    using Vsip.EclipseIntegrate;
 
     /// <summary>
     /// Kept out of COM type exposure even if the assembly is COM-visible.
