@@ -153,6 +153,10 @@ namespace Tests
             Assert.Equal(new[] { "8" }, Tags(11));
             Assert.False(Control.IsDirty());
             Assert.Equal("Write the release notes", TeamLink.theTeamLink.GetWorkItem(8).Title);
+
+            ItemForm.Item.Title = "Write the release notes for 2.0";
+            Tool("toolStripBtnSave").PerformClick();
+            Assert.Equal("Write the release notes for 2.0", TeamLink.theTeamLink.GetWorkItem(8).Title);
         }
 
         [Fact]

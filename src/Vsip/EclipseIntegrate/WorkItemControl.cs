@@ -642,10 +642,9 @@ namespace Vsip.EclipseIntegrate
  
       public void Open(WorkItem item)
       {
-         // Reopening the saved item already shown is skipped, but a new item with id 0 always
-         // passes.
-         if (item == null || (item.Id != 0 && workItemFormControl1.Item != null && 
-            workItemFormControl1.Item.Id == item.Id))
+         // Reopening the item object already shown is skipped; after a reload the new collection's
+         // item with the same id replaces it.
+         if (item == null || workItemFormControl1.Item == item)
          {
             return;
          }
